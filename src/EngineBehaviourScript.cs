@@ -1,0 +1,132 @@
+using UnityEngine;
+
+public class EngineBehaviourScript : WheelItemBehaviour {
+
+	private bool engineInitialised = false;
+	
+	private Transform crankshaft;
+	private Transform rod;
+	private Transform controlRod;
+	private Transform piston;
+	private Transform governor;
+	private Transform governorCog;
+	private Transform governorAxle;
+	private Transform govBall1;
+	private Transform govBall2;
+	private Transform govRod1;
+	private Transform govRod2;
+	private Transform govHBar;
+	
+	/// <summary>
+	/// Runs its body only once. Update calls it every frame, so the child lookups happen only on
+	/// the first call.
+	/// </summary>
+	public override void InitItem() {
+		if (engineInitialised) {
+			return;
+		}
+		
+		base.InitItem();
+		crankshaft = this.transform.Find("Crankshaft");
+		rod = this.transform.Find("Rod");
+		controlRod = this.transform.Find("ControlRod");
+		piston = this.transform.Find("Piston");
+		governor = this.transform.Find("Governor");
+		governorCog = governor.Find("GovernorCog");
+		rotor = this.transform.Find("Rotor");
+		governorAxle = governorCog.Find("GovernorAxle");
+		govBall1 = governorAxle.Find("Ball1");
+		govBall2 = governorAxle.Find("Ball2");
+		govRod1 = governorAxle.Find("Rod1");
+		govRod2 = governorAxle.Find("Rod2");
+		govHBar = governorAxle.Find("HBar");
+		
+		withDirection = true;
+		
+		engineInitialised = true;
+	}	
+
+	// Update is called once per frame
+	private void Update() {
+		
+		InitItem();
+		
+		// A 3D Rigidbody on the engine selects the rotor's HingeJoint. Otherwise the rotor must
+		// carry a HingeJoint2D. The 2D speed sign is flipped relative to the 3D one.
+		if (this.GetComponent<Rigidbody>()) {
+		
+			JointMotor motor = new JointMotor();
+			motor.targetVelocity = 500 * direction; 
+			motor.force = Mathf.Abs(1000 * direction);
+			motor.freeSpin = false;
+			this.transform.Find("Rotor").GetComponent<HingeJoint>().motor = motor;
+		} else {
+			JointMotor2D motor = new JointMotor2D();
+			motor.motorSpeed = -500 * direction; 
+			motor.maxMotorTorque = Mathf.Abs(1500 * direction);
+			this.transform.Find("Rotor").GetComponent<HingeJoint2D>().motor = motor;
+		}
+		
+		
+		crankshaft.rotation = rotor.rotation;
+		
+		
+		// Rotor z angle turned 90 degrees and converted to radians, e.g. z = 0 gives angle = PI/2.
+		float angle = (rotor.eulerAngles.z + 90) / 180 * Mathf.PI;
+
+		// Rod
+		Vector3 pos2 = new Vector3(0.2f * Mathf.Cos(angle), 0.2f * Mathf.Sin(angle) + 1.8f, 0);
+		rod.localPosition = pos2;
+		
+		// Rod length. The crank radius 0.2 is below it, so the Asin argument stays within -1..1.
+		float a = 0.86666f;
+		rod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(pos2.x / a) / Mathf.PI);
+		
+		// Control rod
+		float angle2 = angle-90;
+		Vector3 pos3 = new Vector3(0.04f * Mathf.Cos(angle2), 0.04f * Mathf.Sin(angle2) + 1.8f, 0);
+		controlRod.localPosition = pos3;
+		
+		float a2 = 1.5f;
+		controlRod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(pos3.x / a2) / Mathf.PI);
+		
+		
+		// Piston
+		piston.localPosition = new Vector3(0, pos2.y - Mathf.Sqrt(a*a - pos2.x*pos2.x), 0);
+		
+		// Governor cog
+		governorCog.localRotation = Quaternion.AngleAxis(-9 - angle / Mathf.PI * 180, new Vector3(0, 0, 1));
+		
+		
+		// Governor
+		float speed;
+		if (this.GetComponent<Rigidbody>()) {
+			// Rigidbody.angularVelocity is in radians per second and Rigidbody2D.angularVelocity
+			// in degrees per second. The 2D value is converted, so both feed the same governor
+			// scale.
+			speed = rotor.GetComponent<Rigidbody>().angularVelocity.magnitude / 20;
+		} else {
+			speed = rotor.GetComponent<Rigidbody2D>().angularVelocity / 20 / 180 * Mathf.PI;
+		}
+		// At rest speed = 0, giving acos(1/1.019), about 11 degrees. Faster spin lifts the balls
+		// toward 90. The argument never exceeds 1/1.019, so Acos is always defined.
+		float angle3 = Mathf.Acos(1/(1.019f + speed * speed)) / Mathf.PI * 180;
+		// Vertical drop of a 0.7-long arm at that angle. It lowers rods and bar together.
+		float yy = 0.7f * Mathf.Cos(angle3 / 180 * Mathf.PI);
+		
+		
+		
+		govBall1.localRotation = Quaternion.AngleAxis(angle3, new Vector3(0, 0, 1));
+		govBall2.localRotation = Quaternion.AngleAxis(-angle3, new Vector3(0, 0, 1));
+		govRod1.localRotation = Quaternion.AngleAxis(-angle3, new Vector3(0, 0, 1));
+		govRod2.localRotation = Quaternion.AngleAxis(angle3, new Vector3(0, 0, 1));
+		
+		govRod1.localPosition = new Vector3(0.1f, -yy, 0);
+		govRod2.localPosition = new Vector3(-0.1f, -yy, 0);
+		govHBar.localPosition = new Vector3(0, -yy, 0);
+		
+		
+			
+	}
+	
+}
