@@ -8,11 +8,14 @@ public class ItemTypes : MonoBehaviour {
 	public bool use2d;
     public Transform wheel1_2d;
     public Transform wheel2_2d;
+    public Transform wheel3_2d;
     public Transform iceWheel1_2d;
     public Transform iceWheel2_2d;
+    public Transform iceWheel3_2d;
     public Transform magWheel1_2d;
     public Transform fixedWheel1_2d;
     public Transform fixedWheel2_2d;
+    public Transform fixedWheel3_2d;
     public Transform flyWheel4_2d;
     public Transform bar4_2d;
     public Transform bar5_2d;
@@ -200,6 +203,14 @@ public class ItemTypes : MonoBehaviour {
 			item.isMagnetic = true;
 			item.radius = 2;
 		}
+		else if (itemType == "Wheel3" && itemTypes.use2d)
+        {
+            prefab = (Transform)Instantiate(itemTypes.wheel3_2d, new Vector3(0, 3, 0), Quaternion.identity);
+			item = prefab.gameObject.AddComponent<SingleWheelBehaviourScript>();
+			item.isMoveable = true;
+			item.isMagnetic = true;
+			item.radius = 3;
+		}
 		else if (itemType == "IceWheel1" && itemTypes.use2d)
         {
             prefab = (Transform)Instantiate(itemTypes.iceWheel1_2d, new Vector3(0, 1, 0), Quaternion.identity);
@@ -215,6 +226,13 @@ public class ItemTypes : MonoBehaviour {
 			item = prefab.gameObject.AddComponent<SingleWheelBehaviourScript>();
 			item.isMoveable = true;
 			item.radius = 2;
+		}
+		else if (itemType == "IceWheel3" && itemTypes.use2d)
+        {
+            prefab = (Transform)Instantiate(itemTypes.iceWheel3_2d, new Vector3(0, 3, 0), Quaternion.identity);
+			item = prefab.gameObject.AddComponent<SingleWheelBehaviourScript>();
+			item.isMoveable = true;
+			item.radius = 3;
 		}
 		else if (itemType == "MagWheel1" && itemTypes.use2d)
         {
@@ -240,6 +258,14 @@ public class ItemTypes : MonoBehaviour {
 			item.withTransmissionGroups = true;
 			item.isMagnetic = true;
 			item.radius = 2;
+		}
+		else if (itemType == "FixedWheel3" && itemTypes.use2d)
+        {
+            prefab = (Transform)Instantiate(itemTypes.fixedWheel3_2d, new Vector3(0, 3, 0), Quaternion.identity);
+			item = prefab.gameObject.AddComponent<SingleWheelBehaviourScript>();
+			item.withTransmissionGroups = true;
+			item.isMagnetic = true;
+			item.radius = 3;
 		}
 		else if (itemType == "FlyWheel4" && itemTypes.use2d)
         {
@@ -356,6 +382,7 @@ public class ItemTypes : MonoBehaviour {
             prefab = (Transform)Instantiate(itemTypes.jack1_2d, new Vector3(0, 0, 0), Quaternion.identity);
 			item = prefab.gameObject.AddComponent<JackBehaviour>();
 			item.isMagnetic = true;
+			item.withTransmissionGroups = true;
 		}
 		else if (itemType == "Engine1" && itemTypes.use2d)
         {
