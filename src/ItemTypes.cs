@@ -157,6 +157,10 @@ public class ItemTypes : MonoBehaviour {
 					newItem.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 0);
 				}
 			}
+			if (newItem.GetComponent<Rigidbody2D> () != null && newItem.GetComponent<Rigidbody2D>().isKinematic == false) {
+				newItem.GetComponent<Rigidbody2D>().angularVelocity = 0;
+				newItem.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
+			}
 			newItem.gameObject.SetActive(true);
 			// In edit mode a reused item is moved to the origin with no rotation. Otherwise it
 			// keeps the position and rotation it had when it was recycled.

@@ -40,6 +40,7 @@ public class MenuPageSelect : MonoBehaviour {
 	public Vector3 playCameraPosition = new Vector3(0f, 5f, -12f);
 
 	List<MenuButton> buttons = new List<MenuButton>();
+	bool jackSpinAsked;
 
 	public static string CurrentPage {
 		get {
@@ -92,6 +93,7 @@ public class MenuPageSelect : MonoBehaviour {
 	public static void SetJackSpinSound(bool on) {
 		AudioSource source = menu.jackSpinSource;
 		on = on && menu.currentPage == "#Play";
+		menu.jackSpinAsked = on;
 		if (on && !source.isPlaying) {
 			source.clip = menu.jackSpinClip;
 			source.loop = true;
@@ -120,6 +122,11 @@ public class MenuPageSelect : MonoBehaviour {
 		musicSource.volume = volumeMusic;
 		fxSource.volume = volumeFx;
 		jackSpinSource.volume = volumeFx;
+		// The spin loop stops when no jack asked for it since the last frame, as after its level
+		// was unloaded.
+		if (!jackSpinAsked)
+			SetJackSpinSound(false);
+		jackSpinAsked = false;
 	}
 
 	void SwitchTo(string page) {
