@@ -23,6 +23,8 @@ public static class TestGame {
 	public static void Restart(bool scene = false, bool editMode = false) {
 		if (checkout == null)
 			checkout = Path.GetDirectoryName(Application.dataPath);
+		if (folder != null && Directory.Exists(folder))
+			Directory.Delete(folder, true);
 		folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path.Combine(folder, "src"));
 		Directory.CreateDirectory(LevelsPath);
