@@ -180,7 +180,7 @@ public static class Program {
 			Console.WriteLine("Items (level " + (Level.level.gameObject.activeInHierarchy ? "shown" : "hidden")
 				+ (Level.level.finished ? ", finished" : string.Empty) + "):");
 			foreach (WheelItemBehaviour item in Level.level.items)
-				Console.WriteLine("  " + item.itemType + " at " + F(item.transform.position) + " rotation " + F(item.RotationZ)
+				Console.WriteLine("  " + item.itemType + " at " + F(item.transform.position) + " (screen " + F(Camera.main.WorldToScreenPoint(item.transform.position)) + ") rotation " + F(item.RotationZ)
 					+ (item.TransmissionGroup != string.Empty ? " group " + item.TransmissionGroup : string.Empty)
 					+ (item == Level.level.selectedItem ? " (selected)" : string.Empty));
 		}
