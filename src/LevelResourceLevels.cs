@@ -8,7 +8,7 @@ public partial class LevelResource
 		"item|Engine1|set|transform.position|-3:0:0|set|transform.rotation|0:0:0:1|set|transform.scale|1:1:1|set|item.direction|-1|set|item.transmissionDirection|1|set|item.transmissionGroup|1|set|item.magStrength|1\n" +
 		"item|Jack1|set|transform.position|3:0:0|set|transform.rotation|0:0:0:1|set|transform.scale|1:1:1|set|item.direction|1|set|item.transmissionDirection|1|set|item.transmissionGroup|1|set|item.magStrength|1",
 		// 2: level2.txt
-		"comment|Wheels and bars.\n" +
+		"comment|A linked pair of fixed wheels, two free wheels and two bars.\n" +
 		"item|FixedWheel2|set|transform.position|-4:2:0|set|transform.rotation|0:0:0:1|set|transform.scale|1:1:1|set|item.direction|1|set|item.transmissionGroup|a|set|item.magStrength|1\n" +
 		"item|FixedWheel1|set|transform.position|-1:2:0|set|transform.rotation|0:0:0:1|set|transform.scale|1:1:1|set|item.direction|1|set|item.transmissionDirection|-1|set|item.transmissionGroup|a|set|item.magStrength|1\n" +
 		"item|Wheel1|set|transform.position|2:4:0|set|transform.rotation|0:0:0:1|set|transform.scale|1:1:1|set|item.direction|1|set|item.magStrength|1\n" +
