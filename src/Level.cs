@@ -73,23 +73,23 @@ public class Level : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Every member moves by the sum of the members' moves since the last step, and all take the
-	/// speed of the member that moved most, so a driven part drags the others along.
+	/// Every member takes the move since the last step and the speed of the member that moved
+	/// most, so a driven part drags the others along.
 	/// </summary>
 	void MoveGroup(List<WheelItemBehaviour> group) {
-		float sum = 0f;
+		float move = 0f;
 		float maxDelta = -1f;
 		float velocity = 0f;
 		foreach (WheelItemBehaviour item in group) {
 			float delta = item.TransmissionDelta;
-			sum += delta;
 			if (Mathf.Abs(delta) > maxDelta) {
 				maxDelta = Mathf.Abs(delta);
+				move = delta;
 				velocity = item.TransmissionVelocity;
 			}
 		}
 		foreach (WheelItemBehaviour item in group) {
-			item.TransmissionDelta = sum;
+			item.TransmissionDelta = move;
 			item.TransmissionVelocity = velocity;
 		}
 	}

@@ -197,12 +197,12 @@ public class LevelTests {
 	}
 
 	/// <summary>
-	/// Each member is set to the sum of the members' moves, in the group's shared units (a turn
-	/// times the transmission direction, the radius here), and takes the speed of the member that
-	/// moved most, whatever its place in the group.
+	/// Each member takes the move, in the group's shared units (a turn times the transmission
+	/// direction, the radius here), and the speed of the member that moved most, whatever its place
+	/// in the group.
 	/// </summary>
 	[Fact]
-	public void GroupMembersTakeTheSummedMoveAndTheSpeedOfTheOneThatMovedMost() {
+	public void GroupMembersTakeTheMoveAndTheSpeedOfTheOneThatMovedMost() {
 		TestGame.Restart(true);
 		TestGame.PlaySelected();
 		Level.level.Unserialize(string.Empty);
@@ -215,10 +215,10 @@ public class LevelTests {
 		big.rotor.GetComponent<Rigidbody2D>().angularVelocity = 6f;
 		small.rotor.GetComponent<Rigidbody2D>().angularVelocity = 60f;
 		EngineLoop.Frame();
-		// 30 degrees of radius 1 less 5 of radius 2: 20 degrees of radius 1, 10 of radius 2; then
-		// each turns a frame at the speed of the small wheel.
-		Assert.Equal(21f, small.RotationZ, 2);
-		Assert.Equal(10.5f, big.RotationZ, 2);
+		// The small wheel's 30 degrees of radius 1 are 15 of radius 2; then each turns a frame at
+		// the speed of the small wheel.
+		Assert.Equal(31f, small.RotationZ, 2);
+		Assert.Equal(15.5f, big.RotationZ, 2);
 		Assert.Equal(60f, small.rotor.GetComponent<Rigidbody2D>().angularVelocity, 2);
 		Assert.Equal(30f, big.rotor.GetComponent<Rigidbody2D>().angularVelocity, 2);
 	}
