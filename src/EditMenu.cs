@@ -227,14 +227,14 @@ public class EditMenu : MonoBehaviour {
 
 				if(Level.level.selectedItem.transmissionType == WheelItemBehaviour.TransmissionType.Rotation) {
 					GUI.Label(new Rect(170f, 150f, 90f, 20f), "Tr. direction");
-					Level.level.selectedItem.transmissionDirection = Serializer.UnserializeFloat(GUI.TextField(new Rect(170f, 170f, 90f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transmissionDirection)));
+					Level.level.selectedItem.transmissionDirection = Serializer.UnserializeFloat(GUI.TextField(new Rect(170f, 170f, 90f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transmissionDirection)), Level.level.selectedItem.transmissionDirection);
 				}
 
 				if(Level.level.selectedItem.transmissionType == WheelItemBehaviour.TransmissionType.Movement) {
 					GUI.Label(new Rect(170f, 150f, 20f, 20f), "x");
 					GUI.Label(new Rect(170f, 170f, 20f, 20f), "y");
-					float x = Serializer.UnserializeFloat(GUI.TextField(new Rect(190f, 150f, 70f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transmissionMoveDirection.x)));
-					float y = Serializer.UnserializeFloat(GUI.TextField(new Rect(190f, 170f, 70f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transmissionMoveDirection.y)));
+					float x = Serializer.UnserializeFloat(GUI.TextField(new Rect(190f, 150f, 70f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transmissionMoveDirection.x)), Level.level.selectedItem.transmissionMoveDirection.x);
+					float y = Serializer.UnserializeFloat(GUI.TextField(new Rect(190f, 170f, 70f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transmissionMoveDirection.y)), Level.level.selectedItem.transmissionMoveDirection.y);
 
 					if(GUI.Button(new Rect(220f, 130f, 20f, 20f), "<-")) {
 						// Sets the move direction to a unit vector along the item's rotation,
@@ -255,7 +255,7 @@ public class EditMenu : MonoBehaviour {
 			if(Level.level.selectedItem != null && Level.level.selectedItem.isSelfMagnetic) {
 				GUI.Label(new Rect(280f, 110f, 90f, 20f), "Mag. strength");
 				Level.level.selectedItem.MagneticStrength =
-					Serializer.UnserializeFloat(GUI.TextField(new Rect(280f, 130f, 90f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.MagneticStrength)));
+					Serializer.UnserializeFloat(GUI.TextField(new Rect(280f, 130f, 90f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.MagneticStrength)), Level.level.selectedItem.MagneticStrength);
 			}
 			
 			// The five rotation buttons step by 11.25 degrees (a 1/32 turn) or 90 degrees; each
@@ -367,13 +367,13 @@ public class EditMenu : MonoBehaviour {
 				// Typed values are parsed every frame after the Set buttons, so a Set click is
 				// shown in the fields on the next pass.
 				Level.level.selectedItem.minX = Serializer.UnserializeFloat(GUI.TextField(new Rect(280f, 130f, 100f, 20f),
-					Serializer.SerializeFloat(Level.level.selectedItem.minX)));
+					Serializer.SerializeFloat(Level.level.selectedItem.minX)), Level.level.selectedItem.minX);
 				Level.level.selectedItem.maxX = Serializer.UnserializeFloat(GUI.TextField(new Rect(280f, 170f, 100f, 20f),
-					Serializer.SerializeFloat(Level.level.selectedItem.maxX)));
+					Serializer.SerializeFloat(Level.level.selectedItem.maxX)), Level.level.selectedItem.maxX);
 				Level.level.selectedItem.minY = Serializer.UnserializeFloat(GUI.TextField(new Rect(390f, 130f, 100f, 20f),
-					Serializer.SerializeFloat(Level.level.selectedItem.minY)));
+					Serializer.SerializeFloat(Level.level.selectedItem.minY)), Level.level.selectedItem.minY);
 				Level.level.selectedItem.maxY = Serializer.UnserializeFloat(GUI.TextField(new Rect(390f, 170f, 100f, 20f),
-					Serializer.SerializeFloat(Level.level.selectedItem.maxY)));
+					Serializer.SerializeFloat(Level.level.selectedItem.maxY)), Level.level.selectedItem.maxY);
 			}
 			
 			if(Level.level.selectedItem != null && Level.level.selectedItem.scaleType == ScaleType.ScaleXY) {
@@ -381,22 +381,22 @@ public class EditMenu : MonoBehaviour {
 				GUI.Label(new Rect(620f, 60f, 80f, 20f), "Scale Y");
 				string x = GUI.TextField(new Rect(510f, 80f, 100f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transform.localScale.x));
 				string y = GUI.TextField(new Rect(620f, 80f, 100f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transform.localScale.y));
-				Level.level.selectedItem.transform.localScale = new Vector3(Serializer.UnserializeFloat(x),
-					Serializer.UnserializeFloat(y), Level.level.selectedItem.transform.localScale.z);
+				Level.level.selectedItem.transform.localScale = new Vector3(Serializer.UnserializeFloat(x, Level.level.selectedItem.transform.localScale.x),
+					Serializer.UnserializeFloat(y, Level.level.selectedItem.transform.localScale.y), Level.level.selectedItem.transform.localScale.z);
 			}
 			
 			// Uniform scale: only X is edited and copied to all three axes.
 			if(Level.level.selectedItem != null && Level.level.selectedItem.scaleType == ScaleType.ScaleBindXYZ) {
 				GUI.Label(new Rect(510f, 60f, 80f, 20f), "Scale XYZ");
 				string x = GUI.TextField(new Rect(510f, 80f, 100f, 20f), Serializer.SerializeFloat(Level.level.selectedItem.transform.localScale.x));
-				float xf = Serializer.UnserializeFloat(x);
+				float xf = Serializer.UnserializeFloat(x, Level.level.selectedItem.transform.localScale.x);
 				Level.level.selectedItem.transform.localScale = new Vector3(xf, xf, xf);
 			}
 
 			if(Level.level.selectedItem != null && Level.level.selectedItem.withDirection) {
 				GUI.Label(new Rect(510f, 60f, 80f, 20f), "Direction");
 				Level.level.selectedItem.direction = Serializer.UnserializeFloat(GUI.TextField(new Rect(510f, 80f, 100f, 20f),
-					Serializer.SerializeFloat(Level.level.selectedItem.direction)));
+					Serializer.SerializeFloat(Level.level.selectedItem.direction)), Level.level.selectedItem.direction);
 			}
 
 			if(Level.level.selectedItem != null && Level.level.selectedItem.withColliderEnableOption) {

@@ -83,7 +83,7 @@ public class EngineBehaviourScript : WheelItemBehaviour {
 		rod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(pos2.x / a) / Mathf.PI);
 		
 		// Control rod
-		float angle2 = angle-90;
+		float angle2 = angle - Mathf.PI / 2;
 		Vector3 pos3 = new Vector3(0.04f * Mathf.Cos(angle2), 0.04f * Mathf.Sin(angle2) + 1.8f, 0);
 		controlRod.localPosition = pos3;
 		

@@ -71,6 +71,9 @@ public class ItemTypes : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		itemTypes = this;
+		// The pools of an earlier scene hold its destroyed items.
+		recycledItems.Clear();
+		recycledTypeGroups.Clear();
 	}
 	
 	// Update is called once per frame
@@ -107,7 +110,7 @@ public class ItemTypes : MonoBehaviour {
 	/// <summary>
 	/// Puts a removed item into the pool for its type group instead of destroying it. The item
 	/// stays parented where it was, so a reused item comes back under the same level transform. The
-	/// lists are static and outlive this component.
+	/// lists are static; Start empties them for a new scene.
 	/// </summary>
 	static public void RecycleItem (WheelItemBehaviour item) {
 		string typeGroup = ItemTypeGroup(item.itemType);
@@ -178,7 +181,7 @@ public class ItemTypes : MonoBehaviour {
 	/// <summary>
 	/// Returns a pooled item when one exists for the type group. Otherwise it instantiates the
 	/// matching prefab, adds the behaviour component, sets its options, parents it under the level
-	/// and initialises it.
+	/// and initialises it; null for a type that it cannot make.
 	/// </summary>
 	static public WheelItemBehaviour CreteItem(string itemType) {
 		
@@ -469,6 +472,10 @@ public class ItemTypes : MonoBehaviour {
 			item = prefab.gameObject.AddComponent<WheelItemBehaviour>();
 		}
 
+		// No branch makes this type (or not without use2d): there is no item.
+		if (item == null) {
+			return null;
+		}
 		// The options above are set before the type name, the parent and InitItem, so InitItem
 		// sees the final settings.
 		item.itemType = itemType;

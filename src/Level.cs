@@ -118,6 +118,9 @@ public class Level : MonoBehaviour {
 
 	WheelItemBehaviour CreateItem(string itemType) {
 		WheelItemBehaviour item = ItemTypes.CreteItem(itemType);
+		if (item == null) {
+			return null;
+		}
 		item.level = this;
 		items.Add(item);
 		if (item.isMagnetic || item.isSelfMagnetic) {
@@ -208,7 +211,10 @@ public class Level : MonoBehaviour {
 				comment = Unescape(rest);
 			} else if (key == "item") {
 				string itemType = Head(rest, out rest);
-				CreateItem(itemType).Unserialize(rest);
+				WheelItemBehaviour item = CreateItem(itemType);
+				if (item != null) {
+					item.Unserialize(rest);
+				}
 			}
 		}
 		foreach (WheelItemBehaviour item in items) {

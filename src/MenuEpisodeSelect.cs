@@ -9,8 +9,8 @@ public class MenuEpisodeSelect : MonoBehaviour {
 	private int rowCount = 4;
 	static float selectorMinX = -2.45f;
 	static float selectorMaxX = 2.45f;
-	static float selectorMinY = 1.0400001f;
-	static float selectorMaxY = 0.20000005f;
+	float selectorMinY = 1.0400001f;
+	float selectorMaxY = 0.20000005f;
 
 	static float minMouseX = -0.95f;
 	static float maxMouseX = 0.95f;

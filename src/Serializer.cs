@@ -31,6 +31,15 @@ public class Serializer {
 		return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
 	}
 
+	/// <summary>
+	/// The value of a field being typed: value itself while the text is not a number yet, such
+	/// as "" or "-".
+	/// </summary>
+	public static float UnserializeFloat(string text, float value) {
+		float result;
+		return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : value;
+	}
+
 	public static string SerializeBool(bool value) {
 		return value ? "true" : "false";
 	}

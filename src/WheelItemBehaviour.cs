@@ -933,10 +933,10 @@ public class WheelItemBehaviour: MonoBehaviour
 							if (minRotatitonLimit < maxRotatitonLimit)
 								{
 									// Normal range, min < max. Outside it, the angle snaps to the
-									// nearer end, judged by the midpoint, and spin is stopped.
+									// nearer end across 0/360, judged by the midpoint; spin stops.
 									if (rotation < minRotatitonLimit || rotation > maxRotatitonLimit)
 										{
-											if (rotation < (minRotatitonLimit + maxRotatitonLimit) / 2)
+											if ((rotation - (minRotatitonLimit + maxRotatitonLimit) / 2 + 360) % 360 > 180)
 												RotationZ = minRotatitonLimit;
 											else
 												RotationZ = maxRotatitonLimit;

@@ -85,6 +85,13 @@ public class InputTests {
 		TestGame.Run("gui Wheel3");
 		Assert.Same(wheel, Level.level.items[Level.level.items.Count - 1]);
 		Assert.True(wheel.gameObject.activeInHierarchy);
+
+		// A new scene does not reuse the parts of the one before.
+		wheel.RemoveItem();
+		TestGame.Reload(true, true);
+		WheelItemBehaviour fresh = Level.level.AddItem("Wheel3");
+		Assert.NotSame(wheel, fresh);
+		Assert.Same(Level.level.transform, fresh.transform.parent);
 	}
 
 	[Fact]
@@ -103,6 +110,18 @@ public class InputTests {
 		Assert.Equal(11.25f, bar.minRotatitonLimit, 3);
 		Assert.Equal(270f, bar.maxRotatitonLimit, 3);
 		Assert.True(bar.isLimitedRotation);
+		// Turned back past the minimum, across 0, it stops at the minimum.
+		bar.RotationZ = 350f;
+		EngineLoop.Frame();
+		Assert.Equal(11.25f, bar.RotationZ, 3);
+
+		// A field being typed ("-" of "-1") keeps its value and the rest of the page is drawn.
+		Type(280f, 130f, "1");
+		Assert.Equal(1f, bar.minX);
+		GUI.Type("-");
+		EngineLoop.Frame();
+		Assert.Equal(1f, bar.minX);
+		Assert.NotNull(GUI.LastFrame.Find(c => c.kind == "TextField" && c.rect.x == 390f && c.rect.y == 170f));
 
 		Type(170f, 130f, "g");
 		Assert.Equal("g", bar.TransmissionGroup);

@@ -267,6 +267,14 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void ATypeThatNoPartIsMadeOfIsLeftOut() {
+		TestGame.Restart(true);
+		Assert.Null(Level.level.AddItem("Lamp1"));
+		Level.level.Unserialize("comment|\nitem|Lamp1|set|transform.position|0:0:0\nitem|Wheel1|set|transform.position|2:4:0");
+		Assert.Equal("Wheel1", Assert.Single(Level.level.items).itemType);
+	}
+
+	[Fact]
 	public void DemoPublishesTheLevelsOfItsSlotsAndTheDecorationLevel() {
 		TestGame.Restart();
 		string index = string.Empty;

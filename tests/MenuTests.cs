@@ -136,6 +136,16 @@ public class MenuTests {
 		TestGame.Run("click " + episode2);
 		Assert.Equal(2, MenuLevelSelect.episodeNo);
 		Assert.Equal(1, MenuLevelSelect.episodeLevelNo);
+
+		// The page of a new scene lays its lines out as the first one did.
+		float lineY = EpisodeLineY();
+		TestGame.Reload(true);
+		TestGame.Run("button Play");
+		Assert.Equal(lineY, EpisodeLineY());
+	}
+
+	static float EpisodeLineY() {
+		return Scene.menu.transform.Find("MenuEpisodeSelect_h").Find("EpisodeLine").localPosition.y;
 	}
 
 	[Fact]

@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -41,8 +39,6 @@ public static class TestGame {
 	/// </summary>
 	public static void Reload(bool scene = false, bool editMode = false) {
 		EngineLoop.Reset();
-		foreach (string name in new string[] { "recycledItems", "recycledTypeGroups" })
-			((IList)typeof(ItemTypes).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		MyInput.touches.Clear();
 		LevelManager.loadedLevelResourceNo = 0;
 		MenuLevelSelect.episodeNo = 1;

@@ -192,9 +192,14 @@ public class Component : Object {
 
 	internal override Object NameHolder() { return go; }
 
-	public T GetComponent<T>() { return go.GetComponent<T>(); }
+	// As in Unity, a destroyed component throws when asked for its object's components.
+	public T GetComponent<T>() { Alive(); return go.GetComponent<T>(); }
 
-	public Component GetComponent(Type type) { return go.GetComponent(type); }
+	public Component GetComponent(Type type) { Alive(); return go.GetComponent(type); }
+
+	void Alive() {
+		if (destroyed) throw new InvalidOperationException(GetType().Name + " \"" + name + "\" is destroyed");
+	}
 
 	public T GetComponentInParent<T>() {
 		for (Transform p = transform; p != null; p = p.parentT) {
