@@ -18,15 +18,15 @@ public class EngineBehaviourScript : WheelItemBehaviour {
 	private Transform govHBar;
 	
 	/// <summary>
-	/// Runs its body only once. Update calls it every frame, so the child lookups happen only on
-	/// the first call.
+	/// Puts the item's settings back on each call, as a reused engine needs; the child lookups
+	/// happen only on the first call. Update calls it until then.
 	/// </summary>
 	public override void InitItem() {
+		base.InitItem();
 		if (engineInitialised) {
 			return;
 		}
 		
-		base.InitItem();
 		crankshaft = this.transform.Find("Crankshaft");
 		rod = this.transform.Find("Rod");
 		controlRod = this.transform.Find("ControlRod");
@@ -49,7 +49,7 @@ public class EngineBehaviourScript : WheelItemBehaviour {
 	// Update is called once per frame
 	private void Update() {
 		
-		InitItem();
+		if (!engineInitialised) InitItem();
 		
 		// A 3D Rigidbody on the engine selects the rotor's HingeJoint. Otherwise the rotor must
 		// carry a HingeJoint2D. The 2D speed sign is flipped relative to the 3D one.

@@ -194,6 +194,13 @@ public class LevelTests {
 			Assert.True(engineTurn > 1f);
 			Assert.Equal(engineTurn, (crank.eulerAngles.z - crankAngle + 360f) % 360f, 2);
 		}
+
+		// A reused engine takes the defaults that a level text leaves out.
+		WheelItemBehaviour reused = Item("Engine1");
+		reused.transmissionDirection = 3f;
+		Level.level.Unserialize("comment|\nitem|Engine1|set|transform.position|-3:0:0");
+		Assert.Same(reused, Item("Engine1"));
+		Assert.DoesNotContain("transmissionDirection", Level.level.Serialize());
 	}
 
 	/// <summary>
