@@ -49,7 +49,9 @@ public class EngineBehaviourScript : WheelItemBehaviour {
 	// Update is called once per frame
 	private void Update() {
 		
-		if (!engineInitialised) InitItem();
+		if (!engineInitialised) {
+			InitItem();
+		}
 		
 		// A 3D Rigidbody on the engine selects the rotor's HingeJoint. Otherwise the rotor must
 		// carry a HingeJoint2D. The 2D speed sign is flipped relative to the 3D one.
