@@ -79,7 +79,7 @@ public class HandleBehaviour : MonoBehaviour {
 	private void Update() {
 		
 		// Reacts only while the current menu page matches this handle's page name plus "_h".
-		if (((Object)this.page).name != MenuPageSelect.menu.currentPage + "_h")
+		if (this.page.name != MenuPageSelect.menu.currentPage + "_h")
 			return;
 		
 		float mouseX = 0;

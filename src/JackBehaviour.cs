@@ -120,7 +120,7 @@ public class JackBehaviour : WheelItemBehaviour
 		if (GetComponent<Rigidbody>())
 			angularVelocity=transform.Find("Rotor").GetComponent<Rigidbody>().angularVelocity.z;
 		else
-			angularVelocity=transform.Find("Rotor").GetComponent<Rigidbody2D>().angularVelocity/180*(float)Math.PI;
+			angularVelocity=transform.Find("Rotor").GetComponent<Rigidbody2D>().angularVelocity/180*Mathf.PI;
 		// Scales so that 2 rad/s of rotor speed becomes 20, the clamp limit below.
 		angularVelocity*=10;
 		// With direction 0 either spin counts; a negative direction flips the sign so only the

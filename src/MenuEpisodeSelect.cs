@@ -66,14 +66,14 @@ public class MenuEpisodeSelect : MonoBehaviour {
 		Transform statusLine = transform.Find( "StatusLine" );
 		// Digit atlas cell: column steps .0625 per 32 values, y steps 1/32 per value, e.g. 45
 		// completed gives x .625, y about -1.41.
-		statusLine.Find("OkNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+((int)(completedLevels/32))*.0625f,-(int)completedLevels/32f));
+		statusLine.Find("OkNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+(completedLevels/32)*.0625f,-completedLevels/32f));
 		for (int i = 0; i<7; i++) {
-			((Transform)Lines[i].Find("OkSymbol")).gameObject.SetActive( GameManager.CompletedLevelsInEpisode(i+1)==10 );
+			Lines[i].Find("OkSymbol").gameObject.SetActive( GameManager.CompletedLevelsInEpisode(i+1)==10 );
 			// An episode shows as locked until the total completed level count reaches its unlock
 			// limit.
 			bool lock1 = (completedLevels < GameManager.episodeUnlockLimit[i]);
-			((Transform)Lines[i].Find("LockSymbol")).gameObject.SetActive( lock1 );
-			((Transform)Lines[i].Find("LockNumber")).gameObject.SetActive( lock1 );
+			Lines[i].Find("LockSymbol").gameObject.SetActive( lock1 );
+			Lines[i].Find("LockNumber").gameObject.SetActive( lock1 );
 			Color cc = MenuLevelSelect.activeText;
 			if (lock1)
 				cc = MenuLevelSelect.disabledText;
@@ -81,11 +81,11 @@ public class MenuEpisodeSelect : MonoBehaviour {
 			// faintest text.
 			if (GameManager.IsEpisodeLockedTrial(i+1))
 				cc = MenuLevelSelect.disabledTrialText;
-			((Transform)Lines[i].Find("Name")).GetComponent<Renderer>().material.color = cc;
-			((Transform)Lines[i].Find("Number")).GetComponent<Renderer>().material.color = cc;
-			((Transform)Lines[i].Find("OkSymbol")).GetComponent<Renderer>().material.color = cc;
-			((Transform)Lines[i].Find("LockSymbol")).GetComponent<Renderer>().material.color = cc;
-			((Transform)Lines[i].Find("LockNumber")).GetComponent<Renderer>().material.color = cc;
+			Lines[i].Find("Name").GetComponent<Renderer>().material.color = cc;
+			Lines[i].Find("Number").GetComponent<Renderer>().material.color = cc;
+			Lines[i].Find("OkSymbol").GetComponent<Renderer>().material.color = cc;
+			Lines[i].Find("LockSymbol").GetComponent<Renderer>().material.color = cc;
+			Lines[i].Find("LockNumber").GetComponent<Renderer>().material.color = cc;
 		}
 
 		if (ItemTypes.LevelTransform) {
@@ -141,15 +141,15 @@ public class MenuEpisodeSelect : MonoBehaviour {
 		int completedLevels = GameManager.CompletedLevels();
 		statusLine.Find("OkSymbol").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(5f/16f,31f/32f));
 		int maxLevelNo = GameManager.MaxLevelNo();
-		statusLine.Find("OkNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+((int)(completedLevels/32))*.0625f,-(int)completedLevels/32f));
-		statusLine.Find("OkTotalNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+((int)(maxLevelNo/32))*.0625f,-(int)maxLevelNo/32f));
+		statusLine.Find("OkNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+(completedLevels/32)*.0625f,-completedLevels/32f));
+		statusLine.Find("OkTotalNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+(maxLevelNo/32)*.0625f,-maxLevelNo/32f));
 		statusLine.Find("OkSlash").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(5f/16f,14f/16f));
 
 		Transform origLine = transform.Find( "EpisodeLine" );
 		Lines.Add(origLine);
 		// The template line is reused as episode 1; six clones make up the seven episodes.
 		for (int i = 0; i<maxEpisode-1; i++) {		
-			Transform newLine = (Transform)Instantiate(origLine);
+			Transform newLine = Instantiate(origLine);
 			newLine.parent = transform;
 			Lines.Add(newLine);
 		}
@@ -159,12 +159,12 @@ public class MenuEpisodeSelect : MonoBehaviour {
 				int i = j+o*rowCount;
 				if (i<maxEpisode) {
 					Lines[i].localPosition = new Vector3(selectorMinX+(selectorMaxX-selectorMinX)*o,selectorMinY+(selectorMaxY-selectorMinY)*j/(rowCount-1f),0f);
-					((Transform)Lines[i].Find("Number")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(6f/16f+((int)(i/32))*.0625f,-(int)i/32f));
-					((Transform)Lines[i].Find("Name")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(0f+((int)(i/32))*.25f,-(int)i/32f));
-					((Transform)Lines[i].Find("LockSymbol")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(5f/16f,15f/16f));
-					((Transform)Lines[i].Find("OkSymbol")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(5f/16f,31f/32f));
+					Lines[i].Find("Number").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(6f/16f+(i/32)*.0625f,-i/32f));
+					Lines[i].Find("Name").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(0f+(i/32)*.25f,-i/32f));
+					Lines[i].Find("LockSymbol").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(5f/16f,15f/16f));
+					Lines[i].Find("OkSymbol").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(5f/16f,31f/32f));
 					int limit = GameManager.episodeUnlockLimit[i];
-					((Transform)Lines[i].Find("LockNumber")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+((int)(limit/32))*.0625f,-(int)limit/32f));
+					Lines[i].Find("LockNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+(limit/32)*.0625f,-limit/32f));
 				}
 			}
 		}

@@ -102,10 +102,10 @@ public class MenuLevelSelect : MonoBehaviour {
 			int curLevelNo = (episodeNo-1)*maxLevelNo+i+1;
 			int realLevelNo = MapLevel(curLevelNo);
 			Color curColor = activeText;
-			((Transform)Lines[i].Find("Name")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/4f+((int)(realLevelNo-1))/32*1f/4f,-(realLevelNo-1f)/32f));
-			((Transform)Lines[i].Find("Number")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+((int)(curLevelNo-1))/32*1f/16f,-(curLevelNo-1f)/32f));
+			Lines[i].Find("Name").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/4f+(realLevelNo-1)/32*1f/4f,-(realLevelNo-1f)/32f));
+			Lines[i].Find("Number").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+(curLevelNo-1)/32*1f/16f,-(curLevelNo-1f)/32f));
 			if (GameManager.testMode) {
-				((Transform)Lines[i].Find("NumberOrig")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+((int)(realLevelNo-1))/32*1f/16f,-(realLevelNo-1f)/32f));
+				Lines[i].Find("NumberOrig").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+(realLevelNo-1)/32*1f/16f,-(realLevelNo-1f)/32f));
 			} else {
 				// Symbol cells 129, 130 and 131 in the number atlas mark open, completed and
 				// locked levels.
@@ -123,11 +123,11 @@ public class MenuLevelSelect : MonoBehaviour {
 				if (GameManager.IsLevelLockedTrial(curLevelNo)) {
 					symbolX1 = 131;
 				}						
-				((Transform)Lines[i].Find("NumberOrig")).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+((int)(symbolX1-1))/32*1f/16f,-(symbolX1-1f)/32f));
+				Lines[i].Find("NumberOrig").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+(symbolX1-1)/32*1f/16f,-(symbolX1-1f)/32f));
 			}
-			((Transform)Lines[i].Find("Name")).GetComponent<Renderer>().material.color = curColor;
-			((Transform)Lines[i].Find("Number")).GetComponent<Renderer>().material.color = curColor;
-			((Transform)Lines[i].Find("NumberOrig")).GetComponent<Renderer>().material.color = curColor;
+			Lines[i].Find("Name").GetComponent<Renderer>().material.color = curColor;
+			Lines[i].Find("Number").GetComponent<Renderer>().material.color = curColor;
+			Lines[i].Find("NumberOrig").GetComponent<Renderer>().material.color = curColor;
 		}
 	}
 	
@@ -139,7 +139,7 @@ public class MenuLevelSelect : MonoBehaviour {
 		Transform origLine = transform.Find( "LevelLine" );
 		Lines.Add(origLine);
 		for (int i = 0; i<9; i++) {		
-			Transform newLine = (Transform)Instantiate(origLine);
+			Transform newLine = Instantiate(origLine);
 			newLine.parent = transform;
 			Lines.Add(newLine);
 		}

@@ -19,7 +19,7 @@ public class MenuPage : MonoBehaviour {
 
 	void  Start () {
 		for (int i = 0; i<smallCaptions.Length; i++) {
-			((Transform)transform.Find( "SmallCaption_"+i )).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(0f,-smallCaptions[i]/16f));
+			transform.Find( "SmallCaption_"+i ).GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(0f,-smallCaptions[i]/16f));
 		}
 	}
 	

@@ -1096,7 +1096,7 @@ public class WheelItemBehaviour: MonoBehaviour
                 {
                   // OR-ing in the X/Y freeze flags leaves the value unchanged only when both are
                   // already set. Such a body cannot be pushed, so it is placed directly.
-                  if ((int) (GetComponent<Rigidbody>().constraints | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY) ==  (int) GetComponent<Rigidbody>().constraints)
+                  if ((GetComponent<Rigidbody>().constraints | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY) ==  GetComponent<Rigidbody>().constraints)
                     transform.position = mouseOffset + p;
 						        else
                       if (transform.GetComponent<ConstantForce>() != null)
