@@ -69,7 +69,7 @@ public class JackBehaviour : WheelItemBehaviour
 				transform.gameObject.SetActive(false);
 				return;
 			}
-			float rad=((rotSpeedY*time*360f+initialRotY)/180*3.1415927f);
+			float rad=((rotSpeedY*time*360f+initialRotY)/180*Mathf.PI);
 			delta1+=horizontalSpeed*Mathf.Cos(rad)*Time.deltaTime;
 			delta2-=horizontalSpeed*Mathf.Sin(rad)*Time.deltaTime;
 			// Height rises fast then falls: at time 0 it is 0, it nears topPosition minus
@@ -222,8 +222,9 @@ public class JackBehaviour : WheelItemBehaviour
 		transform.Find("ArrowLeft").gameObject.SetActive(direction>0);
 		transform.Find("ArrowRight").gameObject.SetActive(direction<0);
 
-		// Pressure 3 maps to slider position 1.8; the cap of 2 is reached near pressure 3.33.
-		float progressPos=presure/3*18/10;
+		// Pressure at the treshold, 3, maps to slider position 1.8; the cap of 2 is reached near
+		// pressure 3.33.
+		float progressPos=presure/treshold*18/10;
 		if (progressPos>2f)
 			progressPos=2f;			
 		transform.Find("ProgressSlide").localPosition=new Vector3(progressPos,0,0);
@@ -257,7 +258,7 @@ public class JackBehaviour : WheelItemBehaviour
 	private Vector3 jackEulerAngles(float pos)
 	{
 		// The bend angle grows linearly along the neck, converted from radians to degrees.
-		return new Vector3(0,0,-headAngle*pos/3.1415927f*180f);
+		return new Vector3(0,0,-headAngle*pos/Mathf.PI*180f);
 	}
 
 }

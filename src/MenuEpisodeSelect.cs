@@ -57,7 +57,7 @@ public class MenuEpisodeSelect : MonoBehaviour {
 			if (ItemTypes.LevelTransform) {
 				loadCnt++;
 				ItemTypes.LevelTransform.gameObject.SetActive(false);
-				LevelManager.LoadResourceLevel(90);
+				LevelManager.LoadResourceLevel(decorationLevelNo);
 				MenuPageSelect.SetCameraForMenu();
 			}
 		}
@@ -67,7 +67,7 @@ public class MenuEpisodeSelect : MonoBehaviour {
 		// Digit atlas cell: column steps .0625 per 32 values, y steps 1/32 per value, e.g. 45
 		// completed gives x .625, y about -1.41.
 		statusLine.Find("OkNumber").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(.5625f+(completedLevels/32)*.0625f,-completedLevels/32f));
-		for (int i = 0; i<7; i++) {
+		for (int i = 0; i<maxEpisode; i++) {
 			Lines[i].Find("OkSymbol").gameObject.SetActive( GameManager.CompletedLevelsInEpisode(i+1)==10 );
 			// An episode shows as locked until the total completed level count reaches its unlock
 			// limit.

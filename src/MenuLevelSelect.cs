@@ -98,7 +98,7 @@ public class MenuLevelSelect : MonoBehaviour {
 		}
 		ItemTypes.LevelTransform.localPosition = levelPosition;
 		
-		for (int i = 0; i<10; i++) {
+		for (int i = 0; i<maxLevelNo; i++) {
 			int curLevelNo = (episodeNo-1)*maxLevelNo+i+1;
 			int realLevelNo = MapLevel(curLevelNo);
 			Color curColor = activeText;
@@ -144,7 +144,7 @@ public class MenuLevelSelect : MonoBehaviour {
 			Lines.Add(newLine);
 		}
 		
-		for (int i = 0; i<10; i++) {
+		for (int i = 0; i<maxLevelNo; i++) {
 			Lines[i].localPosition = new Vector3(0f,selectorMinY+(selectorMaxY-selectorMinY)*i/9f,0f);
 		}
 		RefreshGraphics();
@@ -159,8 +159,8 @@ public class MenuLevelSelect : MonoBehaviour {
 			if (x>minMouseX && x<maxMouseX) {
 				// Ten equal bands between minMouseY and maxMouseY; since maxMouseY is lower,
 				// values grow as the pointer moves down.
-				int levelNo = Mathf.FloorToInt( (y-minMouseY)/(maxMouseY-minMouseY)*10f )+1;
-				if (levelNo>=1 && levelNo<=10 && !GameManager.IsLevelLocked((episodeNo-1)*10+levelNo)) {
+				int levelNo = Mathf.FloorToInt( (y-minMouseY)/(maxMouseY-minMouseY)*maxLevelNo )+1;
+				if (levelNo>=1 && levelNo<=maxLevelNo && !GameManager.IsLevelLocked((episodeNo-1)*maxLevelNo+levelNo)) {
 					episodeLevelNo = levelNo;
 					GameManager.SaveAchievements();
 				}
