@@ -185,8 +185,7 @@ public class ItemTypes : MonoBehaviour {
 	/// </summary>
 	static public WheelItemBehaviour CreteItem(string itemType) {
 		
-		WheelItemBehaviour item = null;
-		item = CreateRecycledItem (itemType);
+		WheelItemBehaviour item = CreateRecycledItem (itemType);
 		if (item != null) {
 			return item;
 		}

@@ -169,14 +169,10 @@ public class MenuEpisodeSelect : MonoBehaviour {
 			}
 		}
 		RefreshGraphics();
-const float conbaugarteScale = .2f;
-const float conbaugarteTOIScale = .75f;
-const int conpositionIterations = 20;
-const int convelocityIterations = 20;
-		Physics2D.baumgarteScale = conbaugarteScale;
-		Physics2D.baumgarteTOIScale = conbaugarteTOIScale;
-		Physics2D.positionIterations = conpositionIterations;
-		Physics2D.velocityIterations = convelocityIterations;
+		Physics2D.baumgarteScale = .2f;
+		Physics2D.baumgarteTOIScale = .75f;
+		Physics2D.positionIterations = 20;
+		Physics2D.velocityIterations = 20;
 	}
 
 	void Update () {
