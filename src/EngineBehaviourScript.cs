@@ -77,24 +77,24 @@ public class EngineBehaviourScript : WheelItemBehaviour {
 		float angle = (rotor.eulerAngles.z + 90) / 180 * Mathf.PI;
 
 		// Rod
-		Vector3 pos2 = new Vector3(0.2f * Mathf.Cos(angle), 0.2f * Mathf.Sin(angle) + 1.8f, 0);
-		rod.localPosition = pos2;
+		Vector3 rodPosition = new Vector3(0.2f * Mathf.Cos(angle), 0.2f * Mathf.Sin(angle) + 1.8f, 0);
+		rod.localPosition = rodPosition;
 		
-		// Rod length. The crank radius 0.2 is below it, so the Asin argument stays within -1..1.
-		float a = 0.86666f;
-		rod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(pos2.x / a) / Mathf.PI);
+		// The crank radius 0.2 is below the rod length, so the Asin argument stays within -1..1.
+		float rodLength = 0.86666f;
+		rod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(rodPosition.x / rodLength) / Mathf.PI);
 		
 		// Control rod
-		float angle2 = angle - Mathf.PI / 2;
-		Vector3 pos3 = new Vector3(0.04f * Mathf.Cos(angle2), 0.04f * Mathf.Sin(angle2) + 1.8f, 0);
-		controlRod.localPosition = pos3;
+		float controlRodAngle = angle - Mathf.PI / 2;
+		Vector3 controlRodPosition = new Vector3(0.04f * Mathf.Cos(controlRodAngle), 0.04f * Mathf.Sin(controlRodAngle) + 1.8f, 0);
+		controlRod.localPosition = controlRodPosition;
 		
-		float a2 = 1.5f;
-		controlRod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(pos3.x / a2) / Mathf.PI);
+		float controlRodLength = 1.5f;
+		controlRod.localEulerAngles = new Vector3(0, 0, -180 * Mathf.Asin(controlRodPosition.x / controlRodLength) / Mathf.PI);
 		
 		
 		// Piston
-		piston.localPosition = new Vector3(0, pos2.y - Mathf.Sqrt(a*a - pos2.x*pos2.x), 0);
+		piston.localPosition = new Vector3(0, rodPosition.y - Mathf.Sqrt(rodLength*rodLength - rodPosition.x*rodPosition.x), 0);
 		
 		// Governor cog
 		governorCog.localRotation = Quaternion.AngleAxis(-9 - angle / Mathf.PI * 180, new Vector3(0, 0, 1));
@@ -112,20 +112,20 @@ public class EngineBehaviourScript : WheelItemBehaviour {
 		}
 		// At rest speed = 0, giving acos(1/1.019), about 11 degrees. Faster spin lifts the balls
 		// toward 90. The argument never exceeds 1/1.019, so Acos is always defined.
-		float angle3 = Mathf.Acos(1/(1.019f + speed * speed)) / Mathf.PI * 180;
+		float ballAngle = Mathf.Acos(1/(1.019f + speed * speed)) / Mathf.PI * 180;
 		// Vertical drop of a 0.7-long arm at that angle. It lowers rods and bar together.
-		float yy = 0.7f * Mathf.Cos(angle3 / 180 * Mathf.PI);
+		float armDrop = 0.7f * Mathf.Cos(ballAngle / 180 * Mathf.PI);
 		
 		
 		
-		govBall1.localRotation = Quaternion.AngleAxis(angle3, new Vector3(0, 0, 1));
-		govBall2.localRotation = Quaternion.AngleAxis(-angle3, new Vector3(0, 0, 1));
-		govRod1.localRotation = Quaternion.AngleAxis(-angle3, new Vector3(0, 0, 1));
-		govRod2.localRotation = Quaternion.AngleAxis(angle3, new Vector3(0, 0, 1));
+		govBall1.localRotation = Quaternion.AngleAxis(ballAngle, new Vector3(0, 0, 1));
+		govBall2.localRotation = Quaternion.AngleAxis(-ballAngle, new Vector3(0, 0, 1));
+		govRod1.localRotation = Quaternion.AngleAxis(-ballAngle, new Vector3(0, 0, 1));
+		govRod2.localRotation = Quaternion.AngleAxis(ballAngle, new Vector3(0, 0, 1));
 		
-		govRod1.localPosition = new Vector3(0.1f, -yy, 0);
-		govRod2.localPosition = new Vector3(-0.1f, -yy, 0);
-		govHBar.localPosition = new Vector3(0, -yy, 0);
+		govRod1.localPosition = new Vector3(0.1f, -armDrop, 0);
+		govRod2.localPosition = new Vector3(-0.1f, -armDrop, 0);
+		govHBar.localPosition = new Vector3(0, -armDrop, 0);
 		
 		
 			
