@@ -72,12 +72,12 @@ public class GameManager
 	/// </summary>
 	private static string RemoveHash(string text) {
 		if (text.Length < 25) return string.Empty;
-		string pref1 = text.Substring(0, 15);
-		if (pref1 != "Type:001; Hash:") return string.Empty;
+		string prefix = text.Substring(0, 15);
+		if (prefix != "Type:001; Hash:") return string.Empty;
 		string hash = text.Substring(15, 8);
-		string text2 = text.Substring(25);
-		if (RemHash.GetHash(text2 + suffixForHash) != hash) return string.Empty;
-		return text2;
+		string payload = text.Substring(25);
+		if (RemHash.GetHash(payload + suffixForHash) != hash) return string.Empty;
+		return payload;
 	}
 	
     public class PlayedLevel
@@ -177,7 +177,7 @@ public class GameManager
     {
         ClearInstanceAchievements();
 
-		string zipped = PlayerPrefs.GetString("gamestatus");
+		string legacyRecord = PlayerPrefs.GetString("gamestatus");
 		
 		// The hashed record wins. The encrypted legacy record is read only when the hashed one is
 		// absent or fails its check.
@@ -191,7 +191,7 @@ public class GameManager
 		else
 		{
 			try {
-				Unserialize(Decrypt(zipped));
+				Unserialize(Decrypt(legacyRecord));
 			} catch {	
 						
 			}
@@ -200,7 +200,7 @@ public class GameManager
 		
 		// A present legacy record is rewritten in the new format, and the save deletes the legacy
 		// key.
-		if (zipped != string.Empty) SaveInstanceAchievements();
+		if (legacyRecord != string.Empty) SaveInstanceAchievements();
     }
 
     private void SaveInstanceAchievements()
