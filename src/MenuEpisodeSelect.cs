@@ -42,12 +42,12 @@ public class MenuEpisodeSelect : MonoBehaviour {
 	
 	void RefreshGraphics() {
 		Transform selector = transform.Find( "Selector" ).transform;
-		// Episodes fill columns of rowCount: episode 6 gives row 2, column 2.
-		int levelRow = (EpisodeNo-1) / rowCount+1;
-		int levelColumn = (EpisodeNo-1) % rowCount+1;
+		// Episodes fill columns of rowCount: episode 6 gives column 2, row 2.
+		int episodeColumn = (EpisodeNo-1) / rowCount+1;
+		int episodeRow = (EpisodeNo-1) % rowCount+1;
 		selector.localPosition = new Vector3(
-			selectorMinX+(selectorMaxX-selectorMinX)*(levelRow-1)/1f,
-			selectorMinY+(selectorMaxY-selectorMinY)*(levelColumn-1)/(rowCount-1f),
+			selectorMinX+(selectorMaxX-selectorMinX)*(episodeColumn-1)/1f,
+			selectorMinY+(selectorMaxY-selectorMinY)*(episodeRow-1)/(rowCount-1f),
 			selector.localPosition.z);
 		transform.Find( "BackgroundPaper" ).GetComponent<Renderer>().material.SetTextureOffset("_Detail",new Vector2(selector.localPosition.x/10f,selector.localPosition.y/10f+.002f));
 
@@ -71,21 +71,21 @@ public class MenuEpisodeSelect : MonoBehaviour {
 			Lines[i].Find("OkSymbol").gameObject.SetActive( GameManager.CompletedLevelsInEpisode(i+1)==10 );
 			// An episode shows as locked until the total completed level count reaches its unlock
 			// limit.
-			bool lock1 = (completedLevels < GameManager.episodeUnlockLimit[i]);
-			Lines[i].Find("LockSymbol").gameObject.SetActive( lock1 );
-			Lines[i].Find("LockNumber").gameObject.SetActive( lock1 );
-			Color cc = MenuLevelSelect.activeText;
-			if (lock1)
-				cc = MenuLevelSelect.disabledText;
+			bool locked = (completedLevels < GameManager.episodeUnlockLimit[i]);
+			Lines[i].Find("LockSymbol").gameObject.SetActive( locked );
+			Lines[i].Find("LockNumber").gameObject.SetActive( locked );
+			Color textColor = MenuLevelSelect.activeText;
+			if (locked)
+				textColor = MenuLevelSelect.disabledText;
 			// Trial locking overrides the colour last, so trial-locked episodes always use the
 			// faintest text.
 			if (GameManager.IsEpisodeLockedTrial(i+1))
-				cc = MenuLevelSelect.disabledTrialText;
-			Lines[i].Find("Name").GetComponent<Renderer>().material.color = cc;
-			Lines[i].Find("Number").GetComponent<Renderer>().material.color = cc;
-			Lines[i].Find("OkSymbol").GetComponent<Renderer>().material.color = cc;
-			Lines[i].Find("LockSymbol").GetComponent<Renderer>().material.color = cc;
-			Lines[i].Find("LockNumber").GetComponent<Renderer>().material.color = cc;
+				textColor = MenuLevelSelect.disabledTrialText;
+			Lines[i].Find("Name").GetComponent<Renderer>().material.color = textColor;
+			Lines[i].Find("Number").GetComponent<Renderer>().material.color = textColor;
+			Lines[i].Find("OkSymbol").GetComponent<Renderer>().material.color = textColor;
+			Lines[i].Find("LockSymbol").GetComponent<Renderer>().material.color = textColor;
+			Lines[i].Find("LockNumber").GetComponent<Renderer>().material.color = textColor;
 		}
 
 		if (ItemTypes.LevelTransform) {
@@ -183,14 +183,14 @@ public class MenuEpisodeSelect : MonoBehaviour {
 			// on the screen.
 			float y = (Input.mousePosition.y-Screen.height/2f)*k;
 			
-			int levelRow = Mathf.FloorToInt( (x-minMouseX)/(maxMouseX-minMouseX)*2f )+1;
-			int levelColumn = Mathf.FloorToInt( (y-minMouseY)/(maxMouseY-minMouseY)*rowCount )+1;
-			// Same column-major layout as the drawing: row 2, column 3 gives episode 7.
-			int levelNo = levelColumn+(levelRow-1)*rowCount;
+			int episodeColumn = Mathf.FloorToInt( (x-minMouseX)/(maxMouseX-minMouseX)*2f )+1;
+			int episodeRow = Mathf.FloorToInt( (y-minMouseY)/(maxMouseY-minMouseY)*rowCount )+1;
+			// Same column-major layout as the drawing: column 2, row 3 gives episode 7.
+			int episodeNo = episodeRow+(episodeColumn-1)*rowCount;
 
-			if (levelRow>=1 && levelRow<=2 && levelColumn>=1 && levelColumn<=rowCount && levelNo<=maxEpisode) {
-				bool epiChanged = (EpisodeNo!=levelNo);
-				EpisodeNo = levelNo;
+			if (episodeColumn>=1 && episodeColumn<=2 && episodeRow>=1 && episodeRow<=rowCount && episodeNo<=maxEpisode) {
+				bool epiChanged = (EpisodeNo!=episodeNo);
+				EpisodeNo = episodeNo;
 				if (epiChanged) {
 					GameManager.SaveAchievements();
 				}
