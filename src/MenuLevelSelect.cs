@@ -88,10 +88,10 @@ public class MenuLevelSelect : MonoBehaviour {
 				ItemTypes.LevelTransform.gameObject.SetActive(false);
 				LevelManager.LoadResourceLevel(MapLevel(newLevelNo));
 				MenuPageSelect.SetCameraForMenu();
-				float load = .05f;
+				float margin = .05f;
 				// Fits the whole level into the preview rectangle, shrunk by a .05 margin on each
 				// side.
-				levelPosition = Level.level.CamPos4WholeLevelPip(new Vector2(-.009592304f+load,.322542f-load), new Vector2(.9376499f-load,-.2721823f+load));
+				levelPosition = Level.level.CamPos4WholeLevelPip(new Vector2(-.009592304f+margin,.322542f-margin), new Vector2(.9376499f-margin,-.2721823f+margin));
 				MenuPageSelect.SetCameraForMenu();
 				ItemTypes.LevelTransform.gameObject.SetActive(true);
 			}
@@ -109,11 +109,11 @@ public class MenuLevelSelect : MonoBehaviour {
 			} else {
 				// Symbol cells 129, 130 and 131 in the number atlas mark open, completed and
 				// locked levels.
-				int symbolX1 = 129;
+				int symbolCell = 129;
 				if ( GameManager.IsLevelCompleted(curLevelNo) ) {
-					symbolX1 = 130;
+					symbolCell = 130;
 				} else if (GameManager.IsLevelLocked(curLevelNo)) {
-					symbolX1 = 131;
+					symbolCell = 131;
 					if (GameManager.IsLevelLockedTrial(curLevelNo)) {
 						curColor = disabledTrialText;
 					} else {
@@ -121,9 +121,9 @@ public class MenuLevelSelect : MonoBehaviour {
 					}
 				}
 				if (GameManager.IsLevelLockedTrial(curLevelNo)) {
-					symbolX1 = 131;
+					symbolCell = 131;
 				}						
-				Lines[i].Find("NumberOrig").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+(symbolX1-1)/32*1f/16f,-(symbolX1-1f)/32f));
+				Lines[i].Find("NumberOrig").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(1f/16f+(symbolCell-1)/32*1f/16f,-(symbolCell-1f)/32f));
 			}
 			Lines[i].Find("Name").GetComponent<Renderer>().material.color = curColor;
 			Lines[i].Find("Number").GetComponent<Renderer>().material.color = curColor;
