@@ -10,7 +10,7 @@ public class JackBehaviour : WheelItemBehaviour
 	public float headHeight=3f; //pos of the head at pos=1
 	private float timeFinished=0; //time since completing level
 	public float headAngle=0;
-	public float a1=0;
+	public float bendOffsetX=0;
 	private bool menuSwitched=false;
 
 	public static JackBehaviour anyJack;           
@@ -27,8 +27,8 @@ public class JackBehaviour : WheelItemBehaviour
 		private float rotSpeedZ=5f;
 		private float rotSpeedY=0.1f;
 
-		private float delta1=0;
-		private float delta2=0;
+		private float deltaX=0;
+		private float deltaZ=0;
 
 		private Vector3 initialPosition=new Vector3(0,0,0);
 
@@ -53,8 +53,8 @@ public class JackBehaviour : WheelItemBehaviour
 			topPosition=6.0f+2*UnityEngine.Random.value;
 			rotSpeedY=0.2f*(0.5f-UnityEngine.Random.value);
 			initialRotY=360*UnityEngine.Random.value;
-			delta1=0;
-			delta2=0;
+			deltaX=0;
+			deltaZ=0;
 			transform.GetComponent<Renderer>().material.color=new Color(1f,1f,UnityEngine.Random.value);
 		}
 		
@@ -70,11 +70,11 @@ public class JackBehaviour : WheelItemBehaviour
 				return;
 			}
 			float rad=((rotSpeedY*time*360f+initialRotY)/180*Mathf.PI);
-			delta1+=horizontalSpeed*Mathf.Cos(rad)*Time.deltaTime;
-			delta2-=horizontalSpeed*Mathf.Sin(rad)*Time.deltaTime;
+			deltaX+=horizontalSpeed*Mathf.Cos(rad)*Time.deltaTime;
+			deltaZ-=horizontalSpeed*Mathf.Sin(rad)*Time.deltaTime;
 			// Height rises fast then falls: at time 0 it is 0, it nears topPosition minus
 			// downSpeed*time later, and -1/(t+1/top) keeps it finite.
-			transform.localPosition=initialPosition+new Vector3(delta1,-1/(time+1/topPosition)+topPosition-downSpeed*time,delta2*0.1f);
+			transform.localPosition=initialPosition+new Vector3(deltaX,-1/(time+1/topPosition)+topPosition-downSpeed*time,deltaZ*0.1f);
 			transform.localRotation=Quaternion.Euler(0,rotSpeedY*time*360f+initialRotY,rotSpeedZ*time*360f);
 			// Pieces below y=0 are hidden, except during menu loading.
 			transform.gameObject.SetActive(transform.localPosition.y>0 || MenuPageSelect.menu.loading);
@@ -102,7 +102,7 @@ public class JackBehaviour : WheelItemBehaviour
 		timeFinished=0;
 		headHeight=3f;
 		headAngle=0;
-		a1=0;
+		bendOffsetX=0;
 
 		if (GetComponent<Rigidbody>())
 			transform.Find("Rotor").GetComponent<Rigidbody>().angularVelocity=new Vector3(0,0,0);
@@ -160,7 +160,7 @@ public class JackBehaviour : WheelItemBehaviour
 				if (!MenuPageSelect.menu.loading)
 				{
 					GameManager.WriteLevelCompleted(MenuLevelSelect.LevelNo,MenuPageSelect.playMovesCount,MenuPageSelect.playTime);
-					MenuPageSelect.playFinalPosition1=MenuPageSelect.menu.cameraRelatedTransform.position;
+					MenuPageSelect.playFinalPosition=MenuPageSelect.menu.cameraRelatedTransform.position;
 					MenuPageSelect.playFinishTime=MenuPageSelect.playTime;
 				}
 				for (int i=0; i<confetti.Count; i++)
@@ -247,7 +247,7 @@ public class JackBehaviour : WheelItemBehaviour
 		// by zero, so a straight column is used.
 		if (Mathf.Abs(headAngle)>0) //to prevent /0
 		{
-			a1=(1-Mathf.Cos(headAngle))/headAngle;
+			bendOffsetX=(1-Mathf.Cos(headAngle))/headAngle;
 			return new Vector3(headHeight*pos*(1-Mathf.Cos(headAngle))/headAngle,
 		    	               headHeight*pos*Mathf.Sin(headAngle)/headAngle,0);
 		}

@@ -15,7 +15,7 @@ public class MenuPageSelect : MonoBehaviour {
 	public static float playTime;
 	public static int playMovesCount;
 	public static float playFinishTime;
-	public static Vector3 playFinalPosition1;
+	public static Vector3 playFinalPosition;
 
 	public string currentPage = string.Empty;
 	public string targetPage = "MenuMain";
