@@ -89,20 +89,20 @@ public class HandleBehaviour : MonoBehaviour {
         {
             // Screen width maps to -1..1. Y uses the same scale centred vertically, keeping the
             // aspect.
-            float x = 2f/Screen.width;
-			mouseX = (Input.mousePosition.x) * x - 1;
-			mouseY = (Input.mousePosition.y - Screen.height / 2f) * x;
+            float k = 2f/Screen.width;
+			mouseX = (Input.mousePosition.x) * k - 1;
+			mouseY = (Input.mousePosition.y - Screen.height / 2f) * k;
 
 		}
 		
-		float tx = this.transform.parent.localPosition.x / 5;
+		float handleX = this.transform.parent.localPosition.x / 5;
 		
 		// The grab is decided only at press time, near the handle's x (parent x divided by 5).
 		if (!oldMouseButton && Input.GetMouseButton(0))
 		{
 			activeMouse = mouseY < 0.2f && 
 						  mouseY > -0.45f && 
-						  Mathf.Abs(mouseX - tx) < 0.25f;
+						  Mathf.Abs(mouseX - handleX) < 0.25f;
 		}
 		
 		if (Input.GetMouseButton(0) && oldMouseButton && activeMouse) { 
