@@ -403,9 +403,9 @@ public class WheelItemBehaviour: MonoBehaviour
 				if (rotor.localPosition.magnitude < 0.001f)
 					{
 						Vector3 euler = transform.localRotation.eulerAngles;
-						Vector3 euler2 = rotor.localRotation.eulerAngles;
-						rotor.localRotation = Quaternion.Euler(euler2.x, euler2.y,  0);
-						transform.localRotation = Quaternion.Euler(euler.x, euler.y, euler.z+euler2.z); 						
+						Vector3 rotorEuler = rotor.localRotation.eulerAngles;
+						rotor.localRotation = Quaternion.Euler(rotorEuler.x, rotorEuler.y,  0);
+						transform.localRotation = Quaternion.Euler(euler.x, euler.y, euler.z+rotorEuler.z); 						
 					}
 		}
 		
