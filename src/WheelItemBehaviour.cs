@@ -1012,11 +1012,11 @@ public class WheelItemBehaviour: MonoBehaviour
 					
         Ray ray = Camera.main.ScreenPointToRay(inputPoint);
         // Point where the pointer ray crosses the plane z = 0.
-        Vector3 objPos = ray.GetPoint(-ray.origin.z / ray.direction.z);
-				Vector3 obj1 = transform.position - 0.5f*transform.localScale;
-				Vector3 obj2 = transform.position + 0.5f*transform.localScale;
+        Vector3 point = ray.GetPoint(-ray.origin.z / ray.direction.z);
+				Vector3 minCorner = transform.position - 0.5f*transform.localScale;
+				Vector3 maxCorner = transform.position + 0.5f*transform.localScale;
 				
-				return (objPos.x >= obj1.x) && (objPos.y >= obj1.y) && (objPos.x <= obj2.x) && (objPos.y <= obj2.y);
+				return (point.x >= minCorner.x) && (point.y >= minCorner.y) && (point.x <= maxCorner.x) && (point.y <= maxCorner.y);
       }
 			
     public bool IsInputPointOver(Vector2 inputPoint)
@@ -1030,8 +1030,8 @@ public class WheelItemBehaviour: MonoBehaviour
         // child collider within 100 units counts as a hit.
         if (radius > 0)
 					{
-						Vector3 objPos = ray.GetPoint(-ray.origin.z / ray.direction.z);
-            return (transform.position - objPos).magnitude <= radius;
+						Vector3 point = ray.GetPoint(-ray.origin.z / ray.direction.z);
+            return (transform.position - point).magnitude <= radius;
 					}
 				else
 					{
