@@ -51,8 +51,6 @@ public class MenuTests {
 		Assert.Equal(page, MenuPageSelect.CurrentPage);
 	}
 
-	// Jobs
-
 	[Fact]
 	public void MainMenuButtonsGoToTheirPagesEscapeGoesBackAndTheActionsAct() {
 		TestGame.Restart(true);
@@ -210,8 +208,6 @@ public class MenuTests {
 		// Back near its place in the level (2, 4); a recycled 2D wheel keeps its old velocity.
 		Assert.True(Level.level.items[2].transform.position.x < 2.5f);
 	}
-
-	// Rules the jobs rest on
 
 	[Fact]
 	public void TheSeventhCompletionShowsEpisodeUnlockedOnceOnly() {
